@@ -205,6 +205,9 @@ public class Global
 
         AndroidInAppPurchaseManager.ActionBillingSetupFinished += OnBillingConnected;
 
+        IOSInAppPurchaseManager.OnTransactionComplete += OnIOSAppTransaction;
+        IOSInAppPurchaseManager.OnRestoreComplete += OnIOSRestoreComplete;
+
         AndroidInAppPurchaseManager.instance.loadStore();
     }
 

@@ -55,6 +55,17 @@ public abstract class GameTest : IDisposable
         return Run(level == 0 ? "click freePlayButton" : "click levelButton(Clone)" + level, "click startButton");
     }
 
+    /// <summary>The main scene loaded straight, with the controller's scene fields set first.</summary>
+    protected static void LoadGame(int level, Action<GameController> setup = null)
+    {
+        foreach (var id in new[] { "undo", "bomb", "plus" }) PlayerPrefs.SetInt("Tutorial_" + id, 1);
+        G.gotoLevel = level;
+        Play.Start();
+        EngineHost.Load("main");
+        if (setup != null) setup(EngineHost.Objects().Select(g => g.GetComponent<GameController>()).First(c => c != null));
+        Run("wait 0");
+    }
+
     protected static GameObject Find(string name)
     {
         return EngineHost.Objects().First(g => g.name == name);
