@@ -51,6 +51,7 @@ public abstract class GameTest : IDisposable
     protected static string StartGame(int level)
     {
         foreach (var id in new[] { "undo", "bomb", "plus" }) PlayerPrefs.SetInt("Tutorial_" + id, 1);
+        G.unlockedLevel = System.Math.Max(G.unlockedLevel, level);
         Play.Start();
         return Run(level == 0 ? "click freePlayButton" : "click levelButton(Clone)" + level, "click startButton");
     }
