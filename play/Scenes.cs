@@ -175,7 +175,7 @@ public static class Scenes
         var ui = UIRoot(out _).gameObject;
         var levelButtons = Add<LevelButtons>("levelButtons", ui);
         var scrollView = Add<UIScrollView>("levelButtonsScrollView", levelButtons.gameObject);
-        scrollView.gameObject.AddComponent<UIPanel>().height = 300;
+        scrollView.gameObject.AddComponent<UIPanel>().height = 150;
         var table = Add<UITable>("levelButtonsTable", scrollView.gameObject);
         LevelButton("freePlayButton", levelButtons.gameObject).level = 0;
         levelButtons.taskDesc = TaskDesc(ui, levelButtons.gameObject);
