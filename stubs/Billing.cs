@@ -20,7 +20,6 @@ public class GooglePurchaseTemplate
 
 public class GoogleProductTemplate
 {
-    public string SKU;
     public string title;
     public string price;
 }
@@ -94,7 +93,7 @@ public class AndroidInAppPurchaseManager : SA_Singleton<AndroidInAppPurchaseMana
         if (!IsConnectd) return;
         for (int i = 0; i < listing.GetLength(0); i++)
         {
-            inventory.products[listing[i, 0]] = new GoogleProductTemplate { SKU = listing[i, 0], title = listing[i, 1], price = listing[i, 2] };
+            inventory.products[listing[i, 0]] = new GoogleProductTemplate { title = listing[i, 1], price = listing[i, 2] };
         }
         IsInventoryLoaded = true;
         if (ActionRetrieveProducsFinished != null) ActionRetrieveProducsFinished(Result(true, null));

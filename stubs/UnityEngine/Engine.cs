@@ -228,11 +228,10 @@ namespace UnityEngine
             }
         }
         public Transform root { get { return parentTransform == null ? this : parentTransform.root; } }
-        public Vector3 lossyScale { get { return parentTransform == null ? localScale : Vector3.Scale(parentTransform.lossyScale, localScale); } }
+        Vector3 lossyScale { get { return parentTransform == null ? localScale : Vector3.Scale(parentTransform.lossyScale, localScale); } }
         public Vector3 position
         {
             get { return parentTransform == null ? localPosition : parentTransform.position + Vector3.Scale(parentTransform.lossyScale, localPosition); }
-            set { localPosition = parentTransform == null ? value : parentTransform.InverseTransformPoint(value); }
         }
         public Vector3 InverseTransformPoint(Vector3 point)
         {

@@ -24,7 +24,6 @@ namespace UnityEngine
     {
         public float x, y, z;
         public Vector3(float x, float y, float z = 0) { this.x = x; this.y = y; this.z = z; }
-        public static Vector3 zero { get { return new Vector3(0, 0, 0); } }
         public static Vector3 one { get { return new Vector3(1, 1, 1); } }
         public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
         public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
@@ -41,7 +40,6 @@ namespace UnityEngine
         public static Color black { get { return new Color(0, 0, 0); } }
         public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f); } }
         public static Color green { get { return new Color(0, 1, 0); } }
-        public static Color red { get { return new Color(1, 0, 0); } }
     }
 
     public struct Rect
