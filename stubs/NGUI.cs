@@ -158,10 +158,8 @@ public class TweenAlpha : UITweener
 
     protected override void Apply(float factor)
     {
-        foreach (var widget in GetComponentsInChildren<UIWidget>(true))
-        {
-            widget.color = new Color(widget.color.r, widget.color.g, widget.color.b, Mathf.Lerp(from, to, factor));
-        }
+        var widget = GetComponent<UIWidget>();
+        widget.color = new Color(widget.color.r, widget.color.g, widget.color.b, Mathf.Lerp(from, to, factor));
     }
 }
 

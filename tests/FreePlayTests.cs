@@ -188,10 +188,9 @@ public class FreePlayTests : GameTest
         var screen = Run("right");
         Assert.True(Game.loseCount.isCounting);
         Assert.DoesNotContain("askBuy", screen);
-        Run("click reverseButton");
+        Assert.DoesNotContain("loseCountLabel", Run("click reverseButton"));
         Assert.False(Game.loseCount.isCounting);
-        Run("right");
-        Assert.True(Game.loseCount.isCounting);
+        Assert.Contains("loseCountLabel: Game ends in 2 s", Run("right"));
         Run("drag bombButton 0 3");
         Assert.False(Game.loseCount.isCounting);
         Assert.DoesNotContain("panelEnd", string.Join(",", EngineHost.Objects().Where(g => g.activeInHierarchy).Select(g => g.name)));
