@@ -279,7 +279,7 @@ namespace UnityEngine
             building = true;
             try { scenes[sceneName](); }
             finally { building = false; }
-            foreach (var go in Objects()) RefreshTree(go);
+            foreach (var root in roots.ToList()) RefreshTree(root);
         }
 
         public static void Unload()
