@@ -77,6 +77,7 @@ public static class Play
         else if (command == "select" && words.Length > 2 && target.GetComponent<UIPopupList>() is UIPopupList popup
                  && popup.items.Contains(string.Join(" ", words.Skip(2))))
         {
+            if (!Pressable(target)) return Settle();
             popup.value = string.Join(" ", words.Skip(2));
             UIPopupList.current = popup;
             EventDelegate.Execute(popup.onChange);
@@ -118,11 +119,36 @@ public static class Play
         return EngineHost.Objects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
     }
 
-    /// <summary>NGUI sends the pointer's events only to an object with an enabled collider.</summary>
+    /// <summary>
+    /// NGUI sends the pointer's events only to an object with an enabled collider, a UIButton acts only
+    /// while enabled, and an open panel's background catches what lies outside the panel.
+    /// </summary>
     static bool Pressable(GameObject go)
     {
         var collider = go.GetComponent<BoxCollider>();
-        return collider != null && collider.enabled;
+        var button = go.GetComponent<UIButton>();
+        var panel = OpenPanel();
+        return collider != null && collider.enabled && (button == null || button.enabled) && (panel == null || Within(go, panel));
+    }
+
+    /// <summary>The open panel on top: the one nested deepest, or else the one made last.</summary>
+    static GameObject OpenPanel()
+    {
+        return EngineHost.Objects().Where(g => g.activeInHierarchy && g.GetComponent<PanelBackground>() != null)
+            .OrderBy(Depth).LastOrDefault();
+    }
+
+    static int Depth(GameObject go)
+    {
+        int depth = 0;
+        for (var t = go.transform.parent; t != null; t = t.parent) depth++;
+        return depth;
+    }
+
+    static bool Within(GameObject go, GameObject panel)
+    {
+        for (var t = go.transform; t != null; t = t.parent) if (t.gameObject == panel) return true;
+        return false;
     }
 
     /// <summary>The background square of board cell x,y, counted from the bottom left.</summary>
@@ -153,6 +179,15 @@ public static class Play
         {
             var label = go.GetComponent<UILabel>();
             if (label != null && label.text != "" && Visible(go)) screen.AppendLine(go.name + ": " + label.text);
+            var levelButton = go.GetComponent<LevelButton>();
+            var stars = levelButton?.stars ?? go.GetComponent<PanelWin>()?.stars ?? go.GetComponent<TaskDesc>()?.stars;
+            var marks = new List<string>();
+            if (stars != null && stars.Length > 0 && stars[0].gameObject.activeInHierarchy)
+            {
+                marks.Add("stars " + stars.Count(s => s.color.Equals(Color.white)) + "/" + stars.Length);
+            }
+            if (levelButton != null && levelButton.playingSprite.activeSelf) marks.Add("playing");
+            if (marks.Count > 0) screen.AppendLine(go.name + ": " + string.Join(", ", marks));
         }
         screen.AppendLine("buttons: " + string.Join(", ", objects.Where(Pressable).Select(g => g.name)));
         var dialog = AndroidRateUsPopUp.current;

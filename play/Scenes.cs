@@ -125,9 +125,15 @@ public static class Scenes
         panelWin.stepsLabel = Label("winStepsLabel", panelWin.gameObject);
         panelWin.stars = Stars("winStar", panelWin.gameObject);
         panelWin.rewardSprite = Label("rewardSprite", panelWin.gameObject, "Reward").gameObject;
-        panelWin.nextButton = Button("nextButton", panelWin.gameObject, new EventDelegate(game, "NextLevel"));
-        panelWin.goFreeButton = Button("goFreeButton", panelWin.gameObject, new EventDelegate(game, "NextLevel"));
+        panelWin.nextButton = Button("nextButton", winSide, new EventDelegate(game, "NextLevel"));
+        panelWin.goFreeButton = Button("goFreeButton", winSide, new EventDelegate(game, "NextLevel"));
+        Button("loseNewGameButton", loseSide, new EventDelegate(game, "NewGame"));
+        Button("loseMenuButton", loseSide, new EventDelegate(game, "GotoMenu"));
+        panelWin.gameObject.AddComponent<PanelBackground>();
         game.panelEnd = Add<PanelWin>("panelEnd", ui, false);
+        game.panelEnd.gameObject.AddComponent<PanelBackground>();
+        Button("endNewGameButton", game.panelEnd.gameObject, new EventDelegate(game, "NewGame"));
+        Button("endMenuButton", game.panelEnd.gameObject, new EventDelegate(game, "GotoMenu"));
         game.panelEnd.levelNameLabel = Label("endLevelNameLabel", game.panelEnd.gameObject);
         game.panelEnd.scoreLabel = Label("endScoreLabel", game.panelEnd.gameObject);
         game.panelEnd.gainExpLabel = Label("endGainExpLabel", game.panelEnd.gameObject);
@@ -148,7 +154,7 @@ public static class Scenes
         loseCount.tweenScale.enabled = false;
         loseCount.tweenAlpha = countSprite.gameObject.AddComponent<TweenAlpha>();
         loseCount.tweenAlpha.enabled = false;
-        loseCount.askBuy = Button("askBuy", loseCount.gameObject);
+        loseCount.askBuy = Button("askBuy", loseCount.gameObject, new EventDelegate(loseCount, "Disable"));
         Show(loseCount.askBuy, store, null);
         loseCount.endButton = Button("endButton", loseCount.gameObject, new EventDelegate(loseCount, "EndGame"));
 
@@ -177,7 +183,7 @@ public static class Scenes
         var scrollView = Add<UIScrollView>("levelButtonsScrollView", levelButtons.gameObject);
         scrollView.gameObject.AddComponent<UIPanel>().height = 150;
         var table = Add<UITable>("levelButtonsTable", scrollView.gameObject);
-        LevelButton("freePlayButton", levelButtons.gameObject).level = 0;
+        LevelButton("freePlayButton", levelButtons.gameObject, false).level = 0;
         levelButtons.taskDesc = TaskDesc(ui, levelButtons.gameObject);
 
         var menu = Add<MenuUIController>("menuUIController", ui);
@@ -185,6 +191,7 @@ public static class Scenes
         menu.levelButtonsScrollView = scrollView;
         menu.levelButtonPrefab = EngineHost.Prefab(LevelButton("levelButton", null).gameObject);
         menu.firstTimeObject = Add<PanelFirstTime>("firstTimeObject", ui).gameObject;
+        menu.firstTimeObject.AddComponent<PanelBackground>();
         Label("welcomeLabel", menu.firstTimeObject, "Welcome");
         Show(Button("firstTimeCloseButton", menu.firstTimeObject), null, menu.firstTimeObject);
 
@@ -202,6 +209,7 @@ public static class Scenes
         var languages = Add<ButtonLanguages>("languageButton", ui);
         languages.label = Label("languageLabel", languages.gameObject);
         languages.popupList = Add<UIPopupList>("languagePopup", languages.gameObject);
+        languages.popupList.gameObject.AddComponent<BoxCollider>();
         languages.popupList.items.AddRange(new[] { "English", "简体中文", "繁體中文" });
         languages.popupList.onChange.Add(new EventDelegate(languages, "SetLanguage"));
         var highScoreButton = Button("highScoreButton", ui);
@@ -210,6 +218,7 @@ public static class Scenes
 
         var daily = Add<PanelDaily>("panelDaily", ui);
         daily.bg = Go("bg", daily.gameObject, false);
+        daily.bg.AddComponent<PanelBackground>();
         Label("dailyGiftCaption", daily.bg, "DailyGift");
         daily.bombGift = Go("bombGift", daily.bg);
         daily.labelBombAmount = Label("labelBombAmount", daily.bombGift);
@@ -313,6 +322,7 @@ public static class Scenes
     static TaskDesc TaskDesc(GameObject ui, GameObject goBack)
     {
         var task = Add<TaskDesc>("taskDesc", ui, false);
+        task.gameObject.AddComponent<PanelBackground>();
         task.levelScene = "main";
         task.goBack = goBack;
         task.titleLabel = Label("titleLabel", task.gameObject);
@@ -326,14 +336,14 @@ public static class Scenes
         return task;
     }
 
-    static LevelButton LevelButton(string name, GameObject parent)
+    static LevelButton LevelButton(string name, GameObject parent, bool hasStars = true)
     {
         var button = Button(name, parent);
         var levelButton = button.AddComponent<LevelButton>();
         button.GetComponent<UIButton>().onClick.Add(new EventDelegate(levelButton, "GoLevel"));
         button.AddComponent<UI2DSprite>();
         levelButton.LevelLabel = Label("levelLabel", button);
-        levelButton.stars = Stars("star", button);
+        levelButton.stars = hasStars ? Stars("star", button) : new UI2DSprite[0];
         levelButton.playingSprite = Go("playingSprite", button, false);
         return levelButton;
     }
@@ -342,6 +352,7 @@ public static class Scenes
     {
         var store = Add<PanelStore>("storePanel", ui, false);
         var panel = store.gameObject;
+        panel.AddComponent<PanelBackground>();
         store.gameController = game;
         store.productsTable = Add<UITable>("productsTable", panel);
         var listing = AndroidInAppPurchaseManager.listing;
@@ -362,6 +373,7 @@ public static class Scenes
         Label("storeBombLabel", store.storeThings).gameObject.AddComponent<BombLabel>();
         Label("storeUndoLabel", store.storeThings).gameObject.AddComponent<UndoLabel>();
         store.panelRestored = Go("panelRestored", panel, false);
+        store.panelRestored.AddComponent<PanelBackground>();
         store.labelRestored = Label("labelRestored", store.panelRestored);
         Show(Button("restoredCloseButton", store.panelRestored), null, store.panelRestored);
         Button("restoreButton", panel, new EventDelegate(store, "RestorePurchase"));
@@ -391,4 +403,9 @@ public static class Scenes
         Label(name + "Label", ad, "Ad");
         return ad;
     }
+}
+
+/// <summary>A panel's background: while the panel is open, it catches the clicks meant for what lies under it.</summary>
+public class PanelBackground : MonoBehaviour
+{
 }

@@ -599,6 +599,8 @@ public class GameController : MonoBehaviour {
 									}
 								}
 							}
+							// A bomb that landed on a tile took it along: that cell is free for this turn's new tile.
+							squareArray[bomb.GetComponent<Square>().x,bomb.GetComponent<Square>().y] = null;
 						}
 						bomb = null;
 						isBombExisted = false;
@@ -608,8 +610,8 @@ public class GameController : MonoBehaviour {
 				}
 				RandomCreate();
 			} else {
-				if (isBombExisted){
-					// Undo gives back the countdown tick taken on the turn being undone.
+				if (isBombExisted && !isReversingTool){
+					// Undo gives back the countdown tick taken on the move turn being undone.
 					bomb.GetComponent<Square>().SetCountDown(bomb.GetComponent<Square>().countDownBomb+1);
 				}
 			}
@@ -991,6 +993,7 @@ public class GameController : MonoBehaviour {
 	}
 
 	private bool isReversing;
+	private bool isReversingTool;
 
 	public void Reverse(){
 		// Undo is refused while tiles animate and when the history, the stored undos or this
@@ -1014,7 +1017,10 @@ public class GameController : MonoBehaviour {
 		status = Status.Moving;
 		
 		isReversing = true;
-		if (level <= 0) {
+		// The turn's first action (the stack's last) tells a bomb or plus tool turn, which made
+		// neither a bomb tick nor a spawn to wind back.
+		isReversingTool = (actionStack.Last().actionType == ActionType.ToolDestroy) || (actionStack.Last().actionType == ActionType.Generate);
+		if ((level <= 0) && !isReversingTool) {
 			// Winds the bomb spawn counter back one step, since the undone turn's spawn is
 			// reversed as well.
 			bombCount++;

@@ -73,15 +73,15 @@ public class FreePlayTests : GameTest
     }
 
     [Fact]
-    public void ABombAtOneLandsOnAnyTileAndItsBlastFreesTheCells()
+    public void ABombAtOneLandsOnAnyTileAndItsBlastFreesBothCellsForTheNewTile()
     {
         LoadGame(0);
-        SetBoard("2 . . .", ". . . .", ". . . .", "B1 . . 4");
+        SetBoard("2 4 2 4", "4 2 4 2", "2 4 2 4", "B1 8 2 4");
+        // This seed draws the last of the two cells counted empty, the one of the tile the bomb took.
+        Random.seed = 2;
         Run("right");
-        var board = Board();
-        Assert.DoesNotContain("B", string.Join(" ", board));
-        Assert.EndsWith(" 2", board[0]);
-        Assert.EndsWith(" .", board[3]);
+        Assert.DoesNotContain("B", string.Join(" ", Board()));
+        Assert.Equal(15, Tiles());
     }
 
     [Fact]
@@ -108,6 +108,18 @@ public class FreePlayTests : GameTest
         Game.numOfBomb = 1;
         Run("drag bombButton 0 3");
         Assert.Equal("2 . . .", Board()[0]);
+    }
+
+    [Fact]
+    public void UndoingABombToolTurnLeavesTheBombTileAndTheNextSpawnAsTheyWere()
+    {
+        // The start's second tile is a bomb, so the spawn counter stands at a full bombRate.
+        LoadGame(0, game => game.bombRate = 2);
+        SetBoard("B3 . . .", ". . . .", ". . . .", "2 . . 4");
+        Run("drag bombButton 3 0", "click reverseButton");
+        Assert.Equal("B3 . . .", Board()[0]);
+        Run("right");
+        Assert.Equal(new[] { "B2" }, string.Join(" ", Board()).Split(' ').Where(c => c.StartsWith("B")));
     }
 
     [Fact]
@@ -194,6 +206,21 @@ public class FreePlayTests : GameTest
         Run("drag bombButton 0 3");
         Assert.False(Game.loseCount.isCounting);
         Assert.DoesNotContain("panelEnd", string.Join(",", EngineHost.Objects().Where(g => g.activeInHierarchy).Select(g => g.name)));
+    }
+
+    [Fact]
+    public void AnOpenPanelTakesTheClicksMeantForWhatLiesUnderItAndTheEndPanelLeadsOn()
+    {
+        LoadGame(0);
+        SetBoard(Stuck);
+        var screen = Run("click storeButton", "click menuButton", "drag bombButton 0 3");
+        Assert.StartsWith("== main ==\n2 4 2 4", screen);
+        Assert.EndsWith("buttons: bomb_1, bomb_5, bomb_10, bomb_50, bomb_250, undo_1, undo_5, undo_10, undo_50, undo_250, no_ad, restoreButton, storeCloseButton", screen);
+        screen = Run("click storeCloseButton", "right", "click endButton", "drag bombButton 0 3");
+        Assert.Contains("endScoreLabel: 128", screen);
+        Assert.EndsWith("buttons: endNewGameButton, endMenuButton", screen);
+        Assert.Equal("2 4 2 4", Board()[0]);
+        Assert.StartsWith("== menu ==", Run("click endMenuButton"));
     }
 
     [Fact]

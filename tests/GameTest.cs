@@ -7,8 +7,9 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Each test starts from a new player: no saved preferences, a new Global, English, the stores
-/// answering unpaid. It runs the start's own commands and fails on any script exception.
+/// Each test starts from a new player who has closed the welcome: no other saved preferences, a new
+/// Global, English, the stores answering unpaid. It runs the start's own commands and fails on any
+/// script exception.
 /// </summary>
 public abstract class GameTest : IDisposable
 {
@@ -19,17 +20,24 @@ public abstract class GameTest : IDisposable
         EngineHost.Unload();
         EngineHost.Errors.Clear();
         PlayerPrefs.DeleteAll();
+        PlayerPrefs.SetInt("FirstTime", 0);
         AndroidRateUsPopUp.current = null;
         var store = AndroidInAppPurchaseManager.instance;
         store.TestAnswerPaid(false);
         store.TestAnswerUnavailable(false);
         store.inventory.purchases.Clear();
+        NewGlobal();
+        XTools.SetCurrentLanguage("en");
+    }
+
+    /// <summary>A Global built from the saved preferences, as when the game starts again.</summary>
+    protected static void NewGlobal()
+    {
         foreach (var type in new[] { typeof(AndroidInAppPurchaseManager), typeof(IOSInAppPurchaseManager) })
         {
             foreach (var f in type.GetFields(Private).Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType))) f.SetValue(null, null);
         }
         typeof(Global).GetField("__sharedGlobal", Private).SetValue(null, Activator.CreateInstance(typeof(Global), true));
-        XTools.SetCurrentLanguage("en");
     }
 
     public void Dispose()
@@ -47,12 +55,13 @@ public abstract class GameTest : IDisposable
         return Play.Screen();
     }
 
-    /// <summary>A new game of the level from the menu, tutorials already seen.</summary>
+    /// <summary>A new game of the level from the menu, tutorials already seen and a daily gift closed.</summary>
     protected static string StartGame(int level)
     {
         foreach (var id in new[] { "undo", "bomb", "plus" }) PlayerPrefs.SetInt("Tutorial_" + id, 1);
         G.unlockedLevel = System.Math.Max(G.unlockedLevel, level);
         Play.Start();
+        if (Find("bg").activeSelf) Run("click dailyCloseButton");
         return Run(level == 0 ? "click freePlayButton" : "click levelButton(Clone)" + level, "click startButton");
     }
 

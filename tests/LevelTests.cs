@@ -50,7 +50,8 @@ public class LevelTests : GameTest
         Assert.Contains("numOfTargetLabel1: 1/1", screen);
         Assert.Equal(Color.green, Find("numOfTargetLabel1").GetComponent<UILabel>().color);
         Assert.Contains("winLabel: You win!", screen);
-        Assert.Contains("nextLevelButton", screen);
+        Assert.Contains("panelWin: stars 3/3", screen);
+        Assert.EndsWith("buttons: nextButton", screen);
         Assert.Contains("winLevelNameLabel: 1.First Steps", screen);
         Assert.Contains("winScoreLabel: 16", screen);
         Assert.Contains("winStepsLabel: 21/22", screen);
@@ -60,6 +61,10 @@ public class LevelTests : GameTest
         Assert.Equal(3, G.levelStarsArray[1]);
         Assert.Equal(16, G.levelHighScoreArray[1]);
         Assert.Equal(4, G.bombs);
+        Play.Start();
+        screen = Run("click dailyCloseButton");
+        Assert.Contains("levelButton(Clone)1: stars 3/3\nlevelLabel: 1.First Steps\nlevelButton(Clone)2: stars 0/3, playing", screen);
+        Assert.Contains("buttons: levelButton(Clone)1, levelButton(Clone)2, freePlayButton,", screen);
     }
 
     [Fact]
@@ -79,6 +84,7 @@ public class LevelTests : GameTest
         Assert.DoesNotContain("winLabel", screen);
         screen = Run("right");
         Assert.Contains("winLabel: Out of steps", screen);
+        Assert.EndsWith("buttons: loseNewGameButton, loseMenuButton", screen);
         Assert.Contains("loseLevelNameLabel: 1.First Steps", screen);
         Assert.DoesNotContain("winLevelNameLabel", screen);
         Assert.All(Game.panelWin.stars, s => Assert.Equal(Color.gray, s.color));
@@ -89,7 +95,7 @@ public class LevelTests : GameTest
     {
         StartGame(1);
         SetBoard("8 8 . .", ". . . .", ". . . .", ". . . .");
-        var screen = Run("left", "click nextLevelButton");
+        var screen = Run("left", "click nextButton");
         Assert.Contains("titleLabel: 2.Climb", screen);
         Run("click startButton");
         Assert.Equal(2, G.gotoLevel);
@@ -137,6 +143,8 @@ public class LevelTests : GameTest
         var locked = Find("levelButton(Clone)2");
         Assert.False(locked.GetComponent<UIButton>().enabled);
         Assert.Equal(Color.gray, locked.GetComponent<UI2DSprite>().color);
-        Assert.DoesNotContain("titleLabel", Run("click levelButton(Clone)2"));
+        var screen = Run("click levelButton(Clone)2");
+        Assert.DoesNotContain("titleLabel", screen);
+        Assert.DoesNotContain("levelButton(Clone)2", screen);
     }
 }

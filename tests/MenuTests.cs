@@ -10,8 +10,11 @@ public class MenuTests : GameTest
     [Fact]
     public void TheFirstTimePanelShowsOnTheFirstStartOnly()
     {
+        PlayerPrefs.DeleteAll();
+        NewGlobal();
         Play.Start();
         Assert.Contains("welcomeLabel: Welcome!", Play.Screen());
+        NewGlobal();
         Play.Start();
         Assert.DoesNotContain("welcomeLabel", Play.Screen());
     }
@@ -23,10 +26,8 @@ public class MenuTests : GameTest
         G.levelStarsArray[1] = 2;
         Play.Start();
         var screen = Play.Screen();
-        Assert.Contains("levelLabel: 1.First Steps\nlevelLabel: 2.Climb\nlevelLabel: 3.Collector\nlevelLabel: Free Play", screen);
-        Assert.Equal(new[] { Color.white, Color.white, Color.gray }, Array.ConvertAll(Find("levelButton(Clone)1").GetComponent<LevelButton>().stars, s => s.color));
-        Assert.True(Find("levelButton(Clone)3").GetComponent<LevelButton>().playingSprite.activeSelf);
-        Assert.False(Find("levelButton(Clone)1").GetComponent<LevelButton>().playingSprite.activeSelf);
+        Assert.Contains("levelButton(Clone)1: stars 2/3\nlevelLabel: 1.First Steps\nlevelButton(Clone)2: stars 0/3\nlevelLabel: 2.Climb\n"
+            + "levelButton(Clone)3: stars 0/3, playing\nlevelLabel: 3.Collector\nlevelLabel: Free Play", screen);
         Assert.Equal(100, Find("levelButtonsScrollView").transform.localPosition.y);
     }
 
@@ -61,7 +62,6 @@ public class MenuTests : GameTest
         Play.Start();
         var screen = Run("select languagePopup 简体中文");
         Assert.Contains("audioLabel: 音效开", screen);
-        Assert.Contains("welcomeLabel: 欢迎！", screen);
         Assert.Contains("levelLabel: 1.初试", screen);
         Assert.Contains("levelLabel: 2.攀登", screen);
         Assert.Contains("languageLabel: 简体中文", screen);
@@ -78,7 +78,7 @@ public class MenuTests : GameTest
         var output = new StringWriter();
         var console = Console.Out;
         Console.SetOut(output);
-        try { Run("click highScoreButton"); }
+        try { Run("click dailyCloseButton", "click highScoreButton"); }
         finally { Console.SetOut(console); }
         Assert.Equal("leaderboard leaderboard_high_score: 8192", output.ToString().Trim());
     }

@@ -54,16 +54,37 @@ public class StoreTests : GameTest
         Assert.True(G.noAds);
     }
 
+    /// <summary>A stuck free game with no bombs or undos left: the free bomb is spent, so the bomb button is off.</summary>
+    static void StuckWithNothingLeft()
+    {
+        G.bombs = G.undos = 0;
+        LoadGame(0);
+        SetBoard("2 . . .", ". . . .", ". . . .", "4 . . .");
+        Run("drag bombButton 0 0");
+        SetBoard("2 4 2 4", "4 2 4 2", "8 4 2 4", "64 64 32 16");
+        var screen = Run("right");
+        Assert.Contains("askBuy", screen);
+        Assert.DoesNotContain("bombButton", screen);
+    }
+
+    [Fact]
+    public void AskingToBuyStopsTheCountAndClosingTheStoreEndsTheGameOnce()
+    {
+        StuckWithNothingLeft();
+        Assert.DoesNotContain("endScoreLabel", Run("click askBuy", "wait 3"));
+        Assert.Contains("endScoreLabel: 128", Run("click storeCloseButton", "wait 3"));
+        Assert.Equal(1, G.playerExp);
+    }
+
     [Fact]
     public void ClosingTheStoreRechecksAStuckGame()
     {
-        G.bombs = G.undos = 0;
-        LoadGame(0, game => game.numOfBomb = 0);
-        SetBoard("2 4 2 4", "4 2 4 2", "8 4 2 4", "64 64 32 16");
+        StuckWithNothingLeft();
         AndroidInAppPurchaseManager.instance.TestAnswerPaid(true);
-        var screen = Run("right", "click askBuy", "click bomb_5", "click storeCloseButton");
+        var screen = Run("click askBuy", "click bomb_5", "click storeCloseButton", "wait 3");
         Assert.Contains("bombLabel: 5", screen);
         Assert.Contains("bombButton", screen);
+        Assert.DoesNotContain("endScoreLabel", screen);
         G.bombs = 0;
         Game.UpdateBomb();
         Assert.Contains("endScoreLabel: 128", Run("click storeButton", "click storeCloseButton"));
@@ -84,7 +105,7 @@ public class StoreTests : GameTest
             Assert.Contains("androidBigAdLabel: Ad", Run("click menuButton"));
             Assert.Contains("AdBuddiz: ads cached", log.ToString());
             Assert.Contains("iAd: listening for interstitial_ad_did_load", log.ToString());
-            Run("click freePlayButton", "click startButton");
+            Run("click dailyCloseButton", "click freePlayButton", "click startButton");
             G.noAds = true;
             Assert.DoesNotContain("Ad", Run("wait 0").Replace("Add", ""));
             Assert.False(Find("iOSAd").activeSelf);
