@@ -128,7 +128,8 @@ public static class Play
         var collider = go.GetComponent<BoxCollider>();
         var button = go.GetComponent<UIButton>();
         var panel = OpenPanel();
-        return collider != null && collider.enabled && (button == null || button.enabled) && (panel == null || Within(go, panel));
+        return collider != null && collider.enabled && (button == null || button.enabled)
+            && (panel == null || NGUITools.FindInParents<PanelBackground>(go)?.gameObject == panel);
     }
 
     /// <summary>The open panel on top: the one nested deepest, or else the one made last.</summary>
@@ -143,12 +144,6 @@ public static class Play
         int depth = 0;
         for (var t = go.transform.parent; t != null; t = t.parent) depth++;
         return depth;
-    }
-
-    static bool Within(GameObject go, GameObject panel)
-    {
-        for (var t = go.transform; t != null; t = t.parent) if (t.gameObject == panel) return true;
-        return false;
     }
 
     /// <summary>The background square of board cell x,y, counted from the bottom left.</summary>

@@ -169,8 +169,6 @@ public class FreePlayTests : GameTest
         Assert.Equal(7, G.undos);
     }
 
-    static readonly string[] Stuck = { "2 4 2 4", "4 2 4 2", "8 4 2 4", "64 64 32 16" };
-
     [Fact]
     public void AStuckBoardCountsDownToTheEndPanel()
     {

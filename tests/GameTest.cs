@@ -125,6 +125,9 @@ public abstract class GameTest : IDisposable
         Run("wait 0");
     }
 
+    /// <summary>A board that the move right (64 and 64 merge) leaves full with no equal neighbours.</summary>
+    protected static readonly string[] Stuck = { "2 4 2 4", "4 2 4 2", "8 4 2 4", "64 64 32 16" };
+
     /// <summary>
     /// The board is the expected one plus exactly one new 2 or 4 in a cell that the move left empty.
     /// </summary>

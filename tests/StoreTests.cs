@@ -61,7 +61,7 @@ public class StoreTests : GameTest
         LoadGame(0);
         SetBoard("2 . . .", ". . . .", ". . . .", "4 . . .");
         Run("drag bombButton 0 0");
-        SetBoard("2 4 2 4", "4 2 4 2", "8 4 2 4", "64 64 32 16");
+        SetBoard(Stuck);
         var screen = Run("right");
         Assert.Contains("askBuy", screen);
         Assert.DoesNotContain("bombButton", screen);
