@@ -156,6 +156,7 @@ public static class Scenes
         loseCount.tweenAlpha.enabled = false;
         loseCount.askBuy = Button("askBuy", loseCount.gameObject, new EventDelegate(loseCount, "Disable"));
         Show(loseCount.askBuy, store, null);
+        storeButton.GetComponent<UIButton>().onClick.Add(new EventDelegate(loseCount, "Disable"));
         loseCount.endButton = Button("endButton", loseCount.gameObject, new EventDelegate(loseCount, "EndGame"));
 
         game.tutorialManager = Add<TutorialManager>("tutorialManager", ui);

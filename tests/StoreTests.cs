@@ -67,11 +67,11 @@ public class StoreTests : GameTest
         Assert.DoesNotContain("bombButton", screen);
     }
 
-    [Fact]
-    public void AskingToBuyStopsTheCountAndClosingTheStoreEndsTheGameOnce()
+    [Theory, InlineData("askBuy"), InlineData("storeButton")]
+    public void OpeningTheStoreStopsTheCountAndClosingItEndsTheGameOnce(string button)
     {
         StuckWithNothingLeft();
-        Assert.DoesNotContain("endScoreLabel", Run("click askBuy", "wait 3"));
+        Assert.DoesNotContain("endScoreLabel", Run("click " + button, "wait 3"));
         Assert.Contains("endScoreLabel: 128", Run("click storeCloseButton", "wait 3"));
         Assert.Equal(1, G.playerExp);
     }
