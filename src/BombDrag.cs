@@ -15,8 +15,8 @@ public class BombDrag : MonoBehaviour
 		gameController.MoveBomb(transform.position);
 	}
     void OnEnable() {
-        // With no bombs the collider is off, so the bomb cannot be pressed or dragged.
-        if (!gameController.haveBomb()) gameObject.GetComponent<BoxCollider>().enabled = false;
+        // The collider is on only while there are bombs, so with none the bomb cannot be pressed or dragged.
+        gameObject.GetComponent<BoxCollider>().enabled = gameController.haveBomb();
     }
     protected void OnDragEnd()
     {

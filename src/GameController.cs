@@ -955,9 +955,6 @@ public class GameController : MonoBehaviour {
 		PositionToIndex(localPosition,out x ,out y);
 		if ((x >= 0) && (x < containerSize) && (y >=0 )&& (y < containerSize) && (squareArray[x,y] == null)){
 			CreateSquare(x,y,usingPlus.value);
-			if ((levelSettingsContainer.activeSelf) && (!isWin) && (!isLose)){
-				CheckTarget(usingPlus.value);
-			}
 			int index = (valueOfPlus / 3) - 1;
 			if (index >= audioMergeArray.Length){
 				index = audioMergeArray.Length - 1;
@@ -975,7 +972,19 @@ public class GameController : MonoBehaviour {
 			Stack<ActionDescription> plusStack = new Stack<ActionDescription>();
 			plusStack.Push(action);
 			AddToActionList(plusStack);
+			// A target count raised by the placed tile is recorded in this turn's stack too.
+			lastActionStack = plusStack;
+			if ((levelSettingsContainer.activeSelf) && (!isWin) && (!isLose)){
+				CheckTarget(usingPlus.value);
+			}
 			CheckWin();
+			// The step that CheckWin used up is recorded as well, so undo gives it back.
+			if ( level > 0){
+				ActionDescription stepAction = new ActionDescription();
+				stepAction.value = 1;
+				stepAction.actionType = ActionType.Step;
+				plusStack.Push(stepAction);
+			}
 			CheckLoseAndCount();
 		}
 		return true;
@@ -1200,7 +1209,7 @@ public class GameController : MonoBehaviour {
 			if (!isEnd) {
 				Global.SharedGlobal.GainExp(score / 100);
 			}
-			if ((Global.SharedGlobal.highScore < highScore)){
+			if ((level <= 0) && (Global.SharedGlobal.highScore < highScore)){
 				Global.SharedGlobal.highScore = highScore;
 				Global.SharedGlobal.SubmitScore(Global.SharedGlobal.highScore);
 			}

@@ -148,7 +148,7 @@ public class XTools
 	
 	public static string GetCurrentLanguage()
 	{
-		return __dictLanguageCodeToText[ __currentLanguage ]; 
+		return __dictLanguageCodeToText.ContainsKey( __currentLanguage ) ? __dictLanguageCodeToText[ __currentLanguage ] : __currentLanguage; 
 	}
 	
 	/// <summary>
@@ -168,7 +168,7 @@ public class XTools
 
 			return true;
 		}
-		else if( __dictLanguageTextToCode.ContainsKey( lang ) && __currentLanguage.CompareTo( __dictLanguageTextToCode[ lang ] ) != 0 )
+		else if( __dictLanguageTextToCode.ContainsKey( lang ) && __dictMultilanguage.ContainsKey( __dictLanguageTextToCode[ lang ] ) && __currentLanguage.CompareTo( __dictLanguageTextToCode[ lang ] ) != 0 )
 		{
 			__dictCurrentLanguage = __dictMultilanguage[ __dictLanguageTextToCode[ lang ] ];
 			__currentLanguage = __dictLanguageTextToCode[ lang ];

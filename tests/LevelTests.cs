@@ -62,6 +62,7 @@ public class LevelTests : GameTest
         Assert.Equal(16, G.levelHighScoreArray[1]);
         Assert.Equal(4, G.bombs);
         Play.Start();
+        Assert.Equal(0, G.highScore);
         screen = Run("click dailyCloseButton");
         Assert.Contains("levelButton(Clone)1: stars 3/3\nlevelLabel: 1.First Steps\nlevelButton(Clone)2: stars 0/3, playing", screen);
         Assert.Contains("buttons: levelButton(Clone)1, levelButton(Clone)2, freePlayButton,", screen);
@@ -73,6 +74,10 @@ public class LevelTests : GameTest
         G.levelSettingsArray[1].stepsLimit = 1;
         StartGame(1);
         SetBoard("2 . . .", ". . . .", ". . . .", ". . . .");
+        Assert.Equal("3", Text("stepsLimitLabel"));
+        Run("drag plusButton(Clone)0 3 0");
+        Assert.Equal("2", Text("stepsLimitLabel"));
+        Run("click reverseButton");
         Assert.Equal("3", Text("stepsLimitLabel"));
         Run("right");
         Assert.Equal("2", Text("stepsLimitLabel"));
@@ -124,8 +129,13 @@ public class LevelTests : GameTest
     [Fact]
     public void ATargetCounterStopsAtItsNumberAndUndoTakesACountBack()
     {
+        G.levelSettingsArray[3].levelPlusesList.Add(new Global.LevelPlusClass { value = 16, num = 1 });
         StartGame(3);
         SetBoard("8 8 . .", ". . . .", ". . . .", ". . . .");
+        Run("drag plusButton(Clone)1 3 0");
+        Assert.Equal("1/2", Text("numOfTargetLabel1"));
+        Run("click reverseButton");
+        Assert.Equal("0/2", Text("numOfTargetLabel1"));
         Run("left");
         Assert.Equal("1/2", Text("numOfTargetLabel1"));
         Run("click reverseButton");
