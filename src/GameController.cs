@@ -132,10 +132,10 @@ public class GameController : MonoBehaviour {
 				if ((plus.value > 0) && (plus.num > 0)) {
 					hasPlus = true;
 					int plusValue = Mathf.RoundToInt(Mathf.Log(plus.value,2));
-					GameObject temp = NGUITools.AddChild(plusTable.gameObject,plusButton);
-					temp.name = temp.name+k;
-					temp.GetComponent<PlusDrag>().gameController = this;
-					temp.GetComponent<PlusDrag>().SetValue(plusValue-1);
+					GameObject plusTool = NGUITools.AddChild(plusTable.gameObject,plusButton);
+					plusTool.name = plusTool.name+k;
+					plusTool.GetComponent<PlusDrag>().gameController = this;
+					plusTool.GetComponent<PlusDrag>().SetValue(plusValue-1);
 					if ((plusValue - 1 + 3) > maxPlusValue){
 						maxPlusValue = plusValue - 1 + 3;
 					}
@@ -151,10 +151,10 @@ public class GameController : MonoBehaviour {
 			for ( int i = (maxPlusValue-1); i >= 0; i-- ){
 				if ( spriteDefine.spriteInfoArray[i].toolSprite != null ){
 				hasPlus = true;
-				GameObject temp = NGUITools.AddChild(plusTable.gameObject,plusButton);
-				temp.name = temp.name+k;
-				temp.GetComponent<PlusDrag>().gameController = this;
-				temp.GetComponent<PlusDrag>().SetValue(i);
+				GameObject plusTool = NGUITools.AddChild(plusTable.gameObject,plusButton);
+				plusTool.name = plusTool.name+k;
+				plusTool.GetComponent<PlusDrag>().gameController = this;
+				plusTool.GetComponent<PlusDrag>().SetValue(i);
 				k++;
 					if (k >= 3){
 						break;
@@ -793,9 +793,8 @@ public class GameController : MonoBehaviour {
 		// The bomb tool only works while more than one square is on the board, so it can never
 		// clear the board completely.
 		if (numOfSquare > 1) {
-			Square[] squareArray;
-			squareArray = container.GetComponentsInChildren<Square>(true);
-			foreach (Square squareElement in squareArray) {
+			Square[] squares = container.GetComponentsInChildren<Square>(true);
+			foreach (Square squareElement in squares) {
 				if (squareElement.IsIn(localPosition)){
 					ActionDescription bombAction = new ActionDescription();
 					bombAction.actionType = ActionType.ToolDestroy;
@@ -856,8 +855,6 @@ public class GameController : MonoBehaviour {
 	}
 
 	public Vector3 unityToUIPosition(Vector3 unityPosition){
-		float deltaHeight = uiRoot.manualHeight / (float)(nguiCamera.pixelHeight);
-		
 		Vector3 viewportPoint = nguiCamera.ScreenToViewportPoint(Camera.main.WorldToScreenPoint(unityPosition));
 		// Viewport coordinates centered at 0, scaled by the UI root's manual height. The x axis is
 		// also scaled by the screen aspect ratio.
@@ -927,8 +924,8 @@ public class GameController : MonoBehaviour {
 		// edge.
 		pos.x = Mathf.Clamp01(pos.x / cameraNGUI.pixelWidth);
 		pos.y = Mathf.Clamp01(pos.y / cameraNGUI.pixelHeight);
-		Vector3 temp = cameraNGUI.ViewportToWorldPoint(pos);
-		return localSpace.InverseTransformPoint(temp);
+		Vector3 target = cameraNGUI.ViewportToWorldPoint(pos);
+		return localSpace.InverseTransformPoint(target);
 	}
 
 	public bool havePlus(){

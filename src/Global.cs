@@ -19,7 +19,7 @@ public class Global
 
     private Global()
     {
-        xMLPath = Application.streamingAssetsPath + "/";
+        xmlPath = Application.streamingAssetsPath + "/";
         ReadXML();
         ReadLevelDescXML();
         ReadPlayerLevelXML();
@@ -407,7 +407,7 @@ public class Global
     }
     #endregion
 
-    private string xMLPath;
+    private string xmlPath;
     void ReadXML()
     {
 

@@ -23,7 +23,7 @@ public class MenuTopBar : MonoBehaviour {
 		} else {
 
             // Exp is relative to the current level's threshold, e.g. 30 of 120 gives 0.25.
-            expBar.value = (float)Global.SharedGlobal.playerExp / (float)Global.SharedGlobal.playerLevelExpArray[Global.SharedGlobal.playerLevel];
+            expBar.value = (float)Global.SharedGlobal.playerExp / Global.SharedGlobal.playerLevelExpArray[Global.SharedGlobal.playerLevel];
             expLabel.text = Global.SharedGlobal.playerExp + "/" + Global.SharedGlobal.playerLevelExpArray[Global.SharedGlobal.playerLevel];
         }
 

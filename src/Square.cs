@@ -80,7 +80,7 @@ public class Square : MonoBehaviour {
 	
 	public void SetValue(int v){
 		if(v >=0){
-			SpriteRenderer spriteRenderer = (SpriteRenderer)this.gameObject.GetComponent<SpriteRenderer>();
+			SpriteRenderer spriteRenderer = this.gameObject.GetComponent<SpriteRenderer>();
 			spriteRenderer.sprite = spriteDefine.spriteInfoArray[v].sprite;
 			this.bgSprite.sprite = spriteDefine.spriteInfoArray[v].bgSprite;
 		}else{

@@ -53,18 +53,18 @@ public class TaskDesc : MonoBehaviour {
 		targetsLabel.text = XTools.CodeToText("Targets") + XTools.CodeToText("Colon") + XTools.CodeToText("Gather");
 
 		bool isFirst = true;
-		foreach(Global.LevelTargetClass temp in Global.SharedGlobal.levelSettingsArray[level].levelTargetsList){
+		foreach(Global.LevelTargetClass target in Global.SharedGlobal.levelSettingsArray[level].levelTargetsList){
 			// Targets with a zero value or count are left out of the text.
-			if(temp.value==0 || temp.num==0){
+			if(target.value==0 || target.num==0){
 				continue;
 			}
 			// Values are powers of two; 2 maps to index 0, 4 to 1, 8 to 2.
-			int valueIndex = Mathf.RoundToInt(Mathf.Log(temp.value, 2))-1;
+			int valueIndex = Mathf.RoundToInt(Mathf.Log(target.value, 2))-1;
 			if(!isFirst){
 				targetsLabel.text += XTools.CodeToText("Comma");
 			}
 			isFirst = false;
-			targetsLabel.text += string.Format(XTools.CodeToText("TaskDesc"), temp.num, XTools.CodeToText(Global.SharedGlobal.valueToName[valueIndex]));
+			targetsLabel.text += string.Format(XTools.CodeToText("TaskDesc"), target.num, XTools.CodeToText(Global.SharedGlobal.valueToName[valueIndex]));
 		}
 		targetsLabel.text += XTools.CodeToText("Dot");
 

@@ -26,11 +26,11 @@ public class XTools
 
 	static XTools()
 	{
-		string language = Application.dataPath + "/StreamingAssets/";
+		string languageFolder = Application.dataPath + "/StreamingAssets/";
 
-		if (!Directory.Exists(language))
+		if (!Directory.Exists(languageFolder))
 		{
-			language = Application.dataPath + "/Raw/";
+			languageFolder = Application.dataPath + "/Raw/";
 		}
 
 		XmlDocument xmlDoc = new XmlDocument();
